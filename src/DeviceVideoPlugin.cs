@@ -227,20 +227,20 @@ namespace Evvinor.Plugin.DeviceVideo
                         break;
                     case BATAction.DELETE:
                         // Unlike the other actions, a null parameter is not checked here.
-                        DeviceVideoVM.BATDeleteTest(request.Parameter.FileList, EMediaType.Video);
+                        DeviceVideoVM.BATDeleteTest(request.Parameter.FileList, EMediaType.VIDEO);
                         break;
 
                     case BATAction.DELETE_ALL:
-                        DeviceVideoVM.BATDeleteAllTest(EMediaType.Video);
+                        DeviceVideoVM.BATDeleteAllTest(EMediaType.VIDEO);
                         break;
 
                     case BATAction.LIST:
                         // Without a folder the whole video list is checked; otherwise only that
                         // folder's contents.
                         if (request.Parameter == null || string.IsNullOrEmpty(request.Parameter.Folder))
-                            DeviceVideoVM.BATListTest(EContentsType.Video);
+                            DeviceVideoVM.BATListTest(EContentsType.VIDEO);
                         else
-                            DeviceVideoVM.BATListTest(EContentsType.Video, request.Parameter.Folder);
+                            DeviceVideoVM.BATListTest(EContentsType.VIDEO, request.Parameter.Folder);
                         break;
 
                     case BATAction.PLAY:
@@ -257,13 +257,13 @@ namespace Evvinor.Plugin.DeviceVideo
                     case BATAction.EXPORT:
                         if (request.Parameter != null && request.Parameter.FileList.Count > 0 && !string.IsNullOrEmpty(request.Parameter.Folder))
                         {
-                            DeviceVideoVM.BATExportTest(request.Parameter.FileList.ToArray(), request.Parameter.Folder, EMediaType.Video);
+                            DeviceVideoVM.BATExportTest(request.Parameter.FileList.ToArray(), request.Parameter.Folder, EMediaType.VIDEO);
                         }
                         break;
 
                     case BATAction.EXPORT_ALL:
                         if (request.Parameter != null && !string.IsNullOrEmpty(request.Parameter.Folder))
-                            DeviceVideoVM.BATExportTest(null, request.Parameter.Folder, EMediaType.Video);
+                            DeviceVideoVM.BATExportTest(null, request.Parameter.Folder, EMediaType.VIDEO);
                         break;
 
                     default:

@@ -71,6 +71,9 @@ namespace Evvinor.Plugin.DeviceVideo
                 {
                     _videoViewType = value;
                     SetIsThumbnailSelected();
+                    // Saved as its enum integer, which VideoManagerViewLoadedCommand casts back on
+                    // load.
+                    Evvinor.Plugin.DeviceVideo.Properties.Settings.Default.VideoListViewType = (int)_videoViewType;
                     try
                     {
                         Evvinor.Plugin.DeviceVideo.Properties.Settings.Default.Save();

@@ -135,7 +135,7 @@ namespace Evvinor.Plugin.DeviceVideo
         /// Internal/External 메모리 선택 Noti           
         /// </summary>
         public static readonly DependencyProperty UseViewEMemoryTypeProperty =
-            DependencyProperty.Register("UseViewEMemoryType", typeof(EMemoryType), typeof(DeviceVideoView), new PropertyMetadata(EMemoryType.Total_N, UseViewEMemoryTypeCall));
+            DependencyProperty.Register("UseViewEMemoryType", typeof(EMemoryType), typeof(DeviceVideoView), new PropertyMetadata(EMemoryType.TOTAL, UseViewEMemoryTypeCall));
 
         private static void UseViewEMemoryTypeCall(DependencyObject o, DependencyPropertyChangedEventArgs e)
         {
@@ -159,23 +159,23 @@ namespace Evvinor.Plugin.DeviceVideo
             // storage area.
             switch (UseViewEMemoryType)
             {
-                case EMemoryType.Total_N:
+                case EMemoryType.TOTAL:
                     th_ui_rdb_Total.IsChecked = true;
                     ui_rdb_Total.IsChecked = true;
                     break;
-                case EMemoryType.Internal_0:
+                case EMemoryType.INTERNAL:
                     th_ui_rdb_Internal.IsChecked = true;
                     ui_rdb_Internal.IsChecked = true;
                     break;
-                case EMemoryType.Internal_1:
+                case EMemoryType.INTERNAL_2:
                     th_ui_rdb_Internal_2.IsChecked = true;
                     ui_rdb_Internal_2.IsChecked = true;
                     break;
-                case EMemoryType.Internal_2:
+                case EMemoryType.INTERNAL_3:
                     th_ui_rdb_Internal_3.IsChecked = true;
                     ui_rdb_Internal_3.IsChecked = true;
                     break;
-                case EMemoryType.External_0:
+                case EMemoryType.EXTERNAL_1:
                     th_ui_rdb_external_1.IsChecked = true;
                     ui_rdb_external_1.IsChecked = true;
                     break;
@@ -284,7 +284,7 @@ namespace Evvinor.Plugin.DeviceVideo
                 {
                     this.bMobileMode = true;
                     this.ui_rdbThumbnail.IsEnabled = false;
-                    ChangeListType(ViewType.List);
+                    ChangeListType(ViewType.GRID);
                 }
             }
 
@@ -1019,10 +1019,10 @@ namespace Evvinor.Plugin.DeviceVideo
             // for.
             if (this.bMobileMode == true)
             {
-                listViewKind = ViewType.List;
+                listViewKind = ViewType.GRID;
             }
 
-            if (listViewKind == ViewType.List)
+            if (listViewKind == ViewType.GRID)
             {
                 Style listViewStyle = this.FindResource("stl_VideoListStyle") as Style;
                 if (listViewStyle != null)
@@ -1042,7 +1042,7 @@ namespace Evvinor.Plugin.DeviceVideo
                     ui_listview.Sort(ListSortType, ui_listview);
                 }));
             }
-            else if (listViewKind == ViewType.Thumbnail)
+            else if (listViewKind == ViewType.THUMBNAIL)
             {
                 Style thumbnailStyle = this.FindResource("stl_VideoThumbnail") as Style;
                 if (thumbnailStyle != null)
@@ -1109,7 +1109,7 @@ namespace Evvinor.Plugin.DeviceVideo
         {
             // Grouping is applied only in thumbnail view. List view stays flat and uses the column
             // sort.
-            if (this.ui_listview.CurrentViewType != ViewType.Thumbnail)
+            if (this.ui_listview.CurrentViewType != ViewType.THUMBNAIL)
             {
                 return;
             }
@@ -1212,7 +1212,7 @@ namespace Evvinor.Plugin.DeviceVideo
 
             // Only sorts made in list view are remembered. ChangeListType reapplies the remembered
             // sort when it returns to list view.
-            if (ui_listview.CurrentViewType == ViewType.List)
+            if (ui_listview.CurrentViewType == ViewType.GRID)
             {
                 ListSortType = s;
             }

@@ -24,7 +24,7 @@ namespace Evvinor.Plugin.DeviceVideo.Converters
 
                 switch ((EMemoryType)value)
                 {
-                    case EMemoryType.Total:
+                    case EMemoryType.TOTAL:
                         // The parameter text must match the enum name exactly, including case, as
                         // in "external_1".
                         if (pStringParam.Equals("Total"))
@@ -32,31 +32,31 @@ namespace Evvinor.Plugin.DeviceVideo.Converters
 
                         return false;
 
-                    case EMemoryType.Internal_1:
+                    case EMemoryType.INTERNAL:
                         if (pStringParam.Equals("Internal_1"))
                         { return true; }
 
                         return false;
 
-                    case EMemoryType.Internal_2:
+                    case EMemoryType.INTERNAL_2:
                         if (pStringParam.Equals("Internal_2"))
                         { return true; }
 
                         return false;
 
-                    case EMemoryType.Internal_3:
+                    case EMemoryType.INTERNAL_3:
                         if (pStringParam.Equals("Internal_3"))
                         { return true; }
 
                         return false;
 
-                    case EMemoryType.external_1:
+                    case EMemoryType.EXTERNAL_1:
                         if (pStringParam.Equals("external_1"))
                         { return true; }
 
                         return false;
 
-                    case EMemoryType.external_2:
+                    case EMemoryType.EXTERNAL_2:
                         if (pStringParam.Equals("external_2"))
                         { return true; }
 
@@ -94,7 +94,7 @@ namespace Evvinor.Plugin.DeviceVideo.Converters
                     Boolean pBool = (Boolean)value;
                     if (pBool == true)
                     {
-                        return EMemoryType.Total;
+                        return EMemoryType.TOTAL;
                     }
                 }
             }
@@ -105,7 +105,7 @@ namespace Evvinor.Plugin.DeviceVideo.Converters
                     Boolean pBool = (Boolean)value;
                     if (pBool == true)
                     {
-                        return EMemoryType.Internal_1;
+                        return EMemoryType.INTERNAL;
                     }
                 }
             }
@@ -116,7 +116,7 @@ namespace Evvinor.Plugin.DeviceVideo.Converters
                     Boolean pBool = (Boolean)value;
                     if (pBool == true)
                     {
-                        return EMemoryType.Internal_2;
+                        return EMemoryType.INTERNAL_2;
                     }
                 }
             }
@@ -127,7 +127,7 @@ namespace Evvinor.Plugin.DeviceVideo.Converters
                     Boolean pBool = (Boolean)value;
                     if (pBool == true)
                     {
-                        return EMemoryType.Internal_3;
+                        return EMemoryType.INTERNAL_3;
                     }
                 }
             }
@@ -138,7 +138,7 @@ namespace Evvinor.Plugin.DeviceVideo.Converters
                     Boolean pBool = (Boolean)value;
                     if (pBool == true)
                     {
-                        return EMemoryType.external_1;
+                        return EMemoryType.EXTERNAL_1;
                     }
                 }
             }
@@ -149,7 +149,7 @@ namespace Evvinor.Plugin.DeviceVideo.Converters
                     Boolean pBool = (Boolean)value;
                     if (pBool == true)
                     {
-                        return EMemoryType.external_2;
+                        return EMemoryType.EXTERNAL_2;
                     }
                 }
             }

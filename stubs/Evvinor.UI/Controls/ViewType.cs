@@ -1,0 +1,10 @@
+// Stand-in for the host program's UI control library: the view kinds a list can be shown in.
+namespace Evvinor.UI.Controls
+{
+    public enum ViewType
+    {
+        NONE,
+        GRID,
+        THUMBNAIL
+    }
+}

@@ -1,0 +1,75 @@
+// Stand-in for the host program's UI control library: the popup that reports a file that could not be deleted.
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+
+namespace Evvinor.UI.Dialogs
+{
+    public class DeleteFailDialog : UserControl, IPopupFrame
+    {
+        private event Close _closed = null;
+        private event SetTitle _titleChanged = null;
+
+        public DeleteFailDialog()
+        {
+            TextBlock message = new TextBlock();
+            message.TextWrapping = TextWrapping.Wrap;
+            message.MaxWidth = 360;
+            message.Margin = new Thickness(0, 0, 0, 16);
+            message.SetBinding(TextBlock.TextProperty, new Binding("Message"));
+
+            Button okButton = new Button();
+            okButton.Content = "OK";
+            okButton.IsDefault = true;
+            okButton.MinWidth = 80;
+            okButton.HorizontalAlignment = HorizontalAlignment.Right;
+            okButton.Click += OkButton_Click;
+
+            StackPanel panel = new StackPanel();
+            panel.Margin = new Thickness(16);
+            panel.Children.Add(message);
+            panel.Children.Add(okButton);
+            Content = panel;
+        }
+
+        public event Close Closed
+        {
+            add { _closed += value; }
+            remove { _closed -= value; }
+        }
+
+        public bool DialogResult
+        {
+            get;
+            set;
+        }
+
+        public event SetTitle TitleChange
+        {
+            add { _titleChanged += value; }
+            remove { _titleChanged -= value; }
+        }
+
+        public void Close()
+        {
+            if (_closed != null)
+            {
+                _closed();
+            }
+        }
+
+        public void SetTitle(string title)
+        {
+            if (_titleChanged != null)
+            {
+                _titleChanged(title);
+            }
+        }
+
+        private void OkButton_Click(object sender, RoutedEventArgs e)
+        {
+            DialogResult = true;
+            Close();
+        }
+    }
+}
