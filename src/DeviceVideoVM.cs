@@ -1901,8 +1901,8 @@ namespace Evvinor.Plugin.DeviceVideo
                 }
                 else if (info.Status != CallStatus.UPLOAD_END)
                 {
-                    // Errors reported with PROGRESSING status close the popup. The row is flagged
-                    // and the error box shown only when the abort flag is set. In either case
+                    // Errors reported with PROGRESSING status close the popup. Unless the copy was
+                    // cancelled, the row is flagged and the error box shown. In either case
                     // _loadplugin is set again, so the next Play click starts a new attempt.
                     if (info.Status == CallStatus.PROGRESSING)
                     {
@@ -1914,7 +1914,7 @@ namespace Evvinor.Plugin.DeviceVideo
                             this.EndDownloadProvider(string.Empty);
                         }
                         _loadplugin = true;
-                        if (this.bAbortDownload)
+                        if (!this.bAbortDownload)
                         {
                             THNRLogger.OutputDebugString("[jdoe]<DeviceVideoVM>(Player_CallBack) There is an error upload file");
                             // TempDRForMTP was set from a Rows.Find call just before the transfer.

@@ -101,10 +101,16 @@ namespace Evvinor.Plugin.DeviceCommonLib
                 popup.Close();
         }
 
+        /// <summary>
+        /// Closes the popup and asks the copy to stop; the task stays until the copy calls back
+        /// CANCELED.
+        /// </summary>
         public virtual void ReadToPlayInfoCancel_Exec()
         {
             bAbortDownload = true;
-            EndPopupReadyToPlayInfo();
+            IPopupFrame popup = _taskProviderForMTP as IPopupFrame;
+            if (popup != null)
+                popup.Close();
         }
 
         /// <summary>

@@ -8,11 +8,8 @@ using Evvinor.UI.Dialogs;
 
 namespace Evvinor.Plugin.DeviceCommonLib
 {
-    public class ReadyToPlayPopup : UserControl, IPopupFrame
+    public class ReadyToPlayPopup : PopupFrameControl
     {
-        private event Close _closed = null;
-        private event SetTitle _titleChanged = null;
-
         /// <summary>
         /// Its DataContext is the page's base view model.
         /// </summary>
@@ -32,32 +29,6 @@ namespace Evvinor.Plugin.DeviceCommonLib
             panel.Children.Add(progress);
             panel.Children.Add(cancel);
             Content = panel;
-        }
-
-        public event Close Closed
-        {
-            add { _closed += value; }
-            remove { _closed -= value; }
-        }
-
-        public void Close()
-        {
-            if (_closed != null)
-                _closed();
-        }
-
-        public bool DialogResult { get; set; }
-
-        public event SetTitle TitleChange
-        {
-            add { _titleChanged += value; }
-            remove { _titleChanged -= value; }
-        }
-
-        public void SetTitle(string title)
-        {
-            if (_titleChanged != null)
-                _titleChanged(title);
         }
     }
 }

@@ -83,8 +83,8 @@ namespace Evvinor.Host
         /// <summary>
         /// Copies device files of one memory area to a PC folder, calling back START, then
         /// UPLOAD_PROGRESSING with the percent done, then UPLOAD_END. A callback that returns true
-        /// stops the copy with CANCELED; a failure calls back with the error and PROGRESSING, then
-        /// ends with UPLOAD_END.
+        /// stops the copy with CANCELED (error CANCELED); a failure calls back with the error and
+        /// PROGRESSING, then ends with UPLOAD_END.
         /// </summary>
         public void TransferToPC(IDeviceConnectionInfo conInfo, string[] files, ulong totalSize, string destFolder,
             Func<CallbackInfo, bool> callback, bool isMove, bool overwrite)
@@ -215,7 +215,7 @@ namespace Evvinor.Host
         {
             if (partialCopy != null)
                 File.Delete(partialCopy);
-            callback(new CallbackInfo { Status = CallStatus.CANCELED });
+            callback(new CallbackInfo { Status = CallStatus.CANCELED, Error = CallError.CANCELED });
         }
 
         /// <summary>

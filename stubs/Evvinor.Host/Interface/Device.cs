@@ -43,7 +43,8 @@ namespace Evvinor.Interface.Device
     public enum CallError
     {
         NO_ERROR,
-        TRANSFER_FAILED
+        TRANSFER_FAILED,
+        CANCELED
     }
 
     public class CallbackInfo

@@ -159,6 +159,12 @@ namespace Evvinor.UI.Controls
         private static void OnCurrentViewTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
             MultiDragListView listView = (MultiDragListView)d;
+            if ((ViewType)e.NewValue != ViewType.THUMBNAIL)
+            {
+                // Groups belong to the thumbnail view: the other views show the items flat.
+                listView.GroupStyle.Clear();
+                listView.Items.GroupDescriptions.Clear();
+            }
             listView.RaiseEvent(new RoutedEventArgs(ApplyGroupingStyleEvent, listView));
         }
 

@@ -5,11 +5,8 @@ using System.Windows.Data;
 
 namespace Evvinor.UI.Dialogs
 {
-    public class DeleteFailDialog : UserControl, IPopupFrame
+    public class DeleteFailDialog : PopupFrameControl
     {
-        private event Close _closed = null;
-        private event SetTitle _titleChanged = null;
-
         public DeleteFailDialog()
         {
             TextBlock message = new TextBlock();
@@ -30,40 +27,6 @@ namespace Evvinor.UI.Dialogs
             panel.Children.Add(message);
             panel.Children.Add(okButton);
             Content = panel;
-        }
-
-        public event Close Closed
-        {
-            add { _closed += value; }
-            remove { _closed -= value; }
-        }
-
-        public bool DialogResult
-        {
-            get;
-            set;
-        }
-
-        public event SetTitle TitleChange
-        {
-            add { _titleChanged += value; }
-            remove { _titleChanged -= value; }
-        }
-
-        public void Close()
-        {
-            if (_closed != null)
-            {
-                _closed();
-            }
-        }
-
-        public void SetTitle(string title)
-        {
-            if (_titleChanged != null)
-            {
-                _titleChanged(title);
-            }
         }
 
         private void OkButton_Click(object sender, RoutedEventArgs e)
