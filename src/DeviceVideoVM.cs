@@ -1371,18 +1371,14 @@ namespace Evvinor.Plugin.DeviceVideo
         }
 
         /// <summary>
-        /// Event wiring depends on the connection mode. Copy-based modes subscribe to Played,
-        /// Stopped and PlayButtonClicked only. Other modes also handle next, previous and ended.
-        /// The unsubscribe code in EventUnregister and UnloadMainMenuCommand splits the modes with
-        /// a different test, so a change here must stay in step with both.
+        /// Event wiring depends on the connection mode. Copy-based modes, all but the two Wi-Fi
+        /// sync modes, subscribe to Played, Stopped and PlayButtonClicked only. The Wi-Fi sync
+        /// modes also handle next, previous and ended. EventUnregister and UnloadMainMenuCommand
+        /// split the modes with the same test, so a change here must stay in step with both.
         /// </summary>
         private void InitializePlayer()
         {
-            if (this.ConMode == ConnectionMode.ON_MTP ||
-                this.ConMode == ConnectionMode.WIFI_PC_SYNC_MODE_PAIRING ||
-                this.ConMode == ConnectionMode.ON_DISK ||
-                this.ConMode == ConnectionMode.WIFI_XSYNC_PC_SYNC ||
-                this.ConMode == ConnectionMode.WIFI_XSYNC_SCREEN_MIRRORING_SYNC)
+            if (this.ConMode != ConnectionMode.WIFI_PC_SYNC && this.ConMode != ConnectionMode.WIFI_SCREEN_MIRRORING_SYNC)
             {
                 this.Player.Played += Player_Played;
                 this.Player.Stopped += Player_Stopped;

@@ -74,7 +74,8 @@ namespace Evvinor.Plugin.DeviceVideo.Converters
         }
 
         /// <summary>
-        /// Only a true value produces a memory type; false or an unknown parameter returns null.
+        /// Only a true value produces a memory type; false or an unknown parameter leaves the
+        /// bound memory type as it is.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
@@ -82,10 +83,10 @@ namespace Evvinor.Plugin.DeviceVideo.Converters
             if (parameter != null && parameter is String)
             { pStringParam = parameter.ToString(); }
             else
-            { return null; }
+            { return Binding.DoNothing; }
             
 
-            // Returning null on false keeps the button being unchecked from overwriting the
+            // Binding.DoNothing on false keeps the button being unchecked from overwriting the
             // location chosen by the button that became checked.
             if (pStringParam.Equals("Total"))
             {
@@ -154,9 +155,9 @@ namespace Evvinor.Plugin.DeviceVideo.Converters
                 }
             }
             else
-            { return null;  }
+            { return Binding.DoNothing;  }
 
-            return null;
+            return Binding.DoNothing;
         }
     }
 }

@@ -60,11 +60,12 @@ namespace Evvinor.Plugin.DeviceCommonLib
 
         /// <summary>
         /// Ends the transfer shown on the status bar with a message, or with the contents info when
-        /// the message is empty.
+        /// the message is empty; a cancel asked for it is then done with.
         /// </summary>
         public void EndDownloadProvider(string message)
         {
             _downloadTitle = null;
+            bAbortDownload = false;
             if (string.IsNullOrEmpty(message))
                 SetContentsInfo();
             else
@@ -78,6 +79,10 @@ namespace Evvinor.Plugin.DeviceCommonLib
             return false;
         }
 
+        /// <summary>
+        /// Shows the popup modal, so that nothing else is started on the page while the file is
+        /// copied; the copy runs inside it and closes it.
+        /// </summary>
         public void PopupReadyToPlayInfo()
         {
             bAbortDownload = false;
@@ -85,7 +90,7 @@ namespace Evvinor.Plugin.DeviceCommonLib
             ReadyToPlayPopup popup = new ReadyToPlayPopup();
             popup.DataContext = this;
             _taskProviderForMTP = popup;
-            EvvinorPopupFrame.Show(Application.Current.MainWindow, popup, TitleAsAMediaType, false);
+            EvvinorPopupFrame.Show(Application.Current.MainWindow, popup, TitleAsAMediaType, true);
         }
 
         public void EndPopupReadyToPlayInfo()

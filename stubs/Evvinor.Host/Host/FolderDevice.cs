@@ -179,8 +179,8 @@ namespace Evvinor.Host
                             target.Write(buffer, 0, read);
                             done += read;
                             long percent = totalSize > 0 ? Math.Min(100, done * 100 / totalSize) : 100;
-                            canceled = callback(new CallbackInfo { Status = CallStatus.UPLOAD_PROGRESSING, Current = percent });
                             KeepCallerResponsive();
+                            canceled = callback(new CallbackInfo { Status = CallStatus.UPLOAD_PROGRESSING, Current = percent });
                         }
                     }
                     if (canceled)

@@ -29,8 +29,8 @@ namespace Evvinor.Host
         }
 
         /// <summary>
-        /// False only when the file is missing; a file TagLib cannot read still gets its size and
-        /// dates.
+        /// False only when the file is missing; a file TagLib cannot read (an empty or damaged one)
+        /// still gets its size and dates.
         /// </summary>
         public bool GetVideoMetadata(string path, out VideoMetadata metadata, bool withThumbnail)
         {
@@ -72,8 +72,7 @@ namespace Evvinor.Host
             }
             catch (Exception e)
             {
-                if (!(e is TagLib.UnsupportedFormatException) && !(e is TagLib.CorruptFileException) && !(e is IOException))
-                    throw;
+                // TagLib throws more than its own exceptions for damaged or empty files.
                 Trace.WriteLine(string.Format("No media metadata in {0}: {1}", path, e.Message));
             }
             return true;

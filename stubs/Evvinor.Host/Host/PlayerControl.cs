@@ -90,8 +90,9 @@ namespace Evvinor.Host
             MediaType = EMediaType.UNKNOWN;
             if (string.IsNullOrEmpty(path) || !File.Exists(path))
                 return false;
+            // The player has no Flash decoder, so a .swf video does not open.
             EMediaType type = _fileFormats.RetrieveFileMediaType(path);
-            if (type == EMediaType.UNKNOWN)
+            if (type == EMediaType.UNKNOWN || Path.GetExtension(path).Equals(".swf", StringComparison.OrdinalIgnoreCase))
                 return false;
             try
             {
