@@ -22,11 +22,10 @@ namespace Evvinor.Host
     {
         public DeviceHost(FolderDevice device)
         {
-            Device = device;
+            DeviceHelper = device;
         }
 
-        public FolderDevice Device { get; private set; }
-        public Evvinor.Interface.Device.IDeviceHelper DeviceHelper { get { return Device; } }
+        public Evvinor.Interface.Device.IDeviceHelper DeviceHelper { get; private set; }
 
         /// <summary>
         /// The folder phone has no privacy lock, so none is ever cancelled unless a host says so.

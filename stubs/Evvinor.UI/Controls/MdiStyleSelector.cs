@@ -1,21 +1,10 @@
-// Stand-in for the host program's UI control library: a style selector that looks its style up by resource key.
-using System.Windows;
+// Stand-in for the host program's UI control library: the style selector type of the host's MDI
+// lists (the page names the type only).
 using System.Windows.Controls;
 
 namespace Evvinor.UI.Controls
 {
     public class MdiStyleSelector : StyleSelector
     {
-        public string StyleKey { get; set; }
-
-        public override Style SelectStyle(object item, DependencyObject container)
-        {
-            FrameworkElement element = container as FrameworkElement;
-            if (element == null || string.IsNullOrEmpty(StyleKey))
-            {
-                return null;
-            }
-            return element.TryFindResource(StyleKey) as Style;
-        }
     }
 }
