@@ -57,7 +57,6 @@ namespace Evvinor.Host
         public IDRMService DRMManager { get; private set; }
         public ICRMManager CRMManager { get; private set; }
 
-        public string StatusBarMessage { get; private set; }
         public IList<KeyValuePair<string, ICommand>> MainMenu { get; private set; }
 
         public event Action<string> StatusBarMessageChanged;
@@ -66,7 +65,6 @@ namespace Evvinor.Host
 
         public void SetStatusBarMessage(string message)
         {
-            StatusBarMessage = message;
             if (StatusBarMessageChanged != null)
                 StatusBarMessageChanged(message);
         }
