@@ -15,6 +15,11 @@ namespace Evvinor.Host
     {
         private readonly string _thumbnailFolder = Path.Combine(Path.GetTempPath(), "Evvinor", "Thumbnails");
 
+        /// <summary>
+        /// ISO base media files that TagLib has no file type for; they are read as MP4.
+        /// </summary>
+        private static readonly string[] _isoMediaExtensions = { ".3gp", ".3g2", ".mov", ".k3g", ".skm" };
+
         public string GetFileSizeString(long size)
         {
             return Util.GetFileSize(size);
@@ -50,7 +55,8 @@ namespace Evvinor.Host
             };
             try
             {
-                using (TagLib.File media = TagLib.File.Create(path))
+                bool isoMedia = Array.IndexOf(_isoMediaExtensions, Path.GetExtension(path).ToLowerInvariant()) >= 0;
+                using (TagLib.File media = isoMedia ? TagLib.File.Create(path, "taglib/mp4", TagLib.ReadStyle.Average) : TagLib.File.Create(path))
                 {
                     metadata.Duration = (long)media.Properties.Duration.TotalSeconds;
                     metadata.Width = media.Properties.VideoWidth;

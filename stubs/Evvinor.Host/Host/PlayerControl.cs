@@ -79,7 +79,7 @@ namespace Evvinor.Host
 
         /// <summary>
         /// Opens a file as the player's media: its type becomes MediaType, UNKNOWN when the file
-        /// is missing or is neither video nor audio.
+        /// is missing, empty or neither video nor audio.
         /// </summary>
         private bool Open(string path)
         {
@@ -88,7 +88,7 @@ namespace Evvinor.Host
             IsPlaying = false;
             CloseHandle();
             MediaType = EMediaType.UNKNOWN;
-            if (string.IsNullOrEmpty(path) || !File.Exists(path))
+            if (string.IsNullOrEmpty(path) || !File.Exists(path) || new FileInfo(path).Length == 0)
                 return false;
             // The player has no Flash decoder, so a .swf video does not open.
             EMediaType type = _fileFormats.RetrieveFileMediaType(path);
