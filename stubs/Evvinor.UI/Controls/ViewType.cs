@@ -3,8 +3,8 @@ namespace Evvinor.UI.Controls
 {
     public enum ViewType
     {
-        NONE,
         GRID,
-        THUMBNAIL
+        THUMBNAIL,
+        NONE
     }
 }
