@@ -1496,9 +1496,9 @@ namespace Evvinor.Plugin.DeviceVideo
                     this._mdListView.SelectedIndex = 0;
                     this.Player.PlayListProvider.CurrentIndex = 0;
                 }
-                else if (this.Player.PlayListProvider.CurrentIndex != this.SelectedIndex)
+                else if (this.Player.PlayListProvider.CurrentIndex != PlayListProvider.GetIndexOf(this.SelectedItem as DataRowView))
                 {
-                    this.Player.PlayListProvider.CurrentIndex = this.SelectedIndex;
+                    this.Player.PlayListProvider.CurrentIndex = PlayListProvider.GetIndexOf(this.SelectedItem as DataRowView);
                 }
 
                 PopUpMoviePlayer(PlayListProvider.GetDataView(Player.PlayListProvider.Current));
@@ -1531,7 +1531,7 @@ namespace Evvinor.Plugin.DeviceVideo
             {
                 // With an empty list, any leftover source from another view is cleared and stopped
                 // instead of being played.
-                if (this._itemsTable.Rows.Count < 1)
+                if (this.VideoList.Count < 1)
                 {
                     if (!string.IsNullOrEmpty(this.Player.Source))
                     {
@@ -1566,7 +1566,7 @@ namespace Evvinor.Plugin.DeviceVideo
             _isPlaying = true;
             if (_loadplugin)
             {
-                if (this._itemsTable.Rows.Count < 1)
+                if (this.VideoList.Count < 1)
                     return;
 
                 DataRowView drv = null;
@@ -1764,8 +1764,8 @@ namespace Evvinor.Plugin.DeviceVideo
                     }
                     else
                     {
-                        // On success the list selection follows the player's playlist index.
-                        this.SelectedIndex = arg1.PlayListProvider.CurrentIndex;
+                        // On success the list selection follows the player's playlist item.
+                        this.SelectedItem = PlayListProvider.GetDataView(arg2);
                         if (this.PlayListProvider != null)
                         {
                             this.PopUpMoviePlayer(this.PlayListProvider.GetDataView(arg2));
@@ -1836,7 +1836,7 @@ namespace Evvinor.Plugin.DeviceVideo
                 }
                 else
                 {
-                    this.SelectedIndex = arg1.PlayListProvider.CurrentIndex;
+                    this.SelectedItem = PlayListProvider.GetDataView(arg2);
                     if (this.PlayListProvider != null)
                     {
                         this.PopUpMoviePlayer(this.PlayListProvider.GetDataView(arg2));
