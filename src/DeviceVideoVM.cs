@@ -1496,9 +1496,11 @@ namespace Evvinor.Plugin.DeviceVideo
                     this._mdListView.SelectedIndex = 0;
                     this.Player.PlayListProvider.CurrentIndex = 0;
                 }
-                else if (this.Player.PlayListProvider.CurrentIndex != PlayListProvider.GetIndexOf(this.SelectedItem as DataRowView))
+                else
                 {
-                    this.Player.PlayListProvider.CurrentIndex = PlayListProvider.GetIndexOf(this.SelectedItem as DataRowView);
+                    int index = PlayListProvider.GetIndexOf(this.SelectedItem as DataRowView);
+                    if (this.Player.PlayListProvider.CurrentIndex != index)
+                        this.Player.PlayListProvider.CurrentIndex = index;
                 }
 
                 PopUpMoviePlayer(PlayListProvider.GetDataView(Player.PlayListProvider.Current));

@@ -2,6 +2,7 @@
 // metadata read with TagLibSharp (duration, size, codecs, embedded picture) and the file system
 // (file size and dates).
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Security.Cryptography;
@@ -18,7 +19,10 @@ namespace Evvinor.Host
         /// <summary>
         /// ISO base media files that TagLib has no file type for; they are read as MP4.
         /// </summary>
-        private static readonly string[] _isoMediaExtensions = { ".3gp", ".3g2", ".mov", ".k3g", ".skm" };
+        private static readonly HashSet<string> IsoMediaExtensions = new HashSet<string>(StringComparer.OrdinalIgnoreCase)
+        {
+            ".3gp", ".3g2", ".mov", ".k3g", ".skm"
+        };
 
         public string GetFileSizeString(long size)
         {
@@ -55,8 +59,8 @@ namespace Evvinor.Host
             };
             try
             {
-                bool isoMedia = Array.IndexOf(_isoMediaExtensions, Path.GetExtension(path).ToLowerInvariant()) >= 0;
-                using (TagLib.File media = isoMedia ? TagLib.File.Create(path, "taglib/mp4", TagLib.ReadStyle.Average) : TagLib.File.Create(path))
+                using (TagLib.File media = IsoMediaExtensions.Contains(Path.GetExtension(path))
+                    ? TagLib.File.Create(path, "taglib/mp4", TagLib.ReadStyle.Average) : TagLib.File.Create(path))
                 {
                     metadata.Duration = (long)media.Properties.Duration.TotalSeconds;
                     metadata.Width = media.Properties.VideoWidth;
