@@ -828,7 +828,7 @@ namespace Evvinor.Plugin.DeviceVideo
                 {
                     if (this.Player.OwnerPlugin == this.Plugin)
                     {
-                        DataRowView drv = PlayListProvider.GetDataView(SelectedIndex);
+                        DataRowView drv = value as DataRowView;
                         if (drv != null)
                         {
                             if (this.Player.IsPlaying == false)
