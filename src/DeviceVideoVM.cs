@@ -510,10 +510,7 @@ namespace Evvinor.Plugin.DeviceVideo
                         return Visibility.Hidden;
                     else if (IsExistInternalMemory_2)
                     {
-                        // This compares MemoryType, while the other branches compare
-                        // UseViewEMemoryType. The two can differ after SetMemoryType or the
-                        // thumbnail-view setter.
-                        if (MemoryType == EMemoryType.INTERNAL_2)
+                        if (UseViewEMemoryType == EMemoryType.INTERNAL_2)
                             return Visibility.Hidden;
                         else
                             return Visibility.Visible;
@@ -1064,7 +1061,7 @@ namespace Evvinor.Plugin.DeviceVideo
                 }
                 else
                 {
-                    if (this.Player.IsPlaying)
+                    if (!this.Player.IsPlaying)
                     {
                         this.Player.Play();
                     }
@@ -1227,7 +1224,7 @@ namespace Evvinor.Plugin.DeviceVideo
                             {
                                 THNRLogger.OutputDebugString(string.Format("[jdoe]<DeviceVideoVM> Ready to save temp file({0})", TempFullPath));
                                 this.DeviceVideoPlugin.DeviceHelper.TransferToPC(ConInfoETC, new string[] { dtr.Row["FilePath"].ToString() },
-                                    ulong.Parse(dtr.Row["FileSize"].ToString()), TempPath,
+                                    ulong.Parse(dtr.Row["FileSize"].ToString() == "" ? "0" : dtr.Row["FileSize"].ToString()), TempPath,
                                     Player_CallBack, false, true);
                             }
                         }));
@@ -1245,8 +1242,8 @@ namespace Evvinor.Plugin.DeviceVideo
             finally
             {
                 // This clears the field in every outcome, so a later PlayVideoFileWithWait does
-                // not try to Abort a thread that has already finished.
-                _waitReleaseVideoHandleThread = null;
+                // not try to Abort a thread that has already finished; a newer thread stays.
+                Interlocked.CompareExchange(ref _waitReleaseVideoHandleThread, null, Thread.CurrentThread);
             }
         }
 
@@ -1915,10 +1912,10 @@ namespace Evvinor.Plugin.DeviceVideo
                         if (!this.bAbortDownload)
                         {
                             THNRLogger.OutputDebugString("[jdoe]<DeviceVideoVM>(Player_CallBack) There is an error upload file");
-                            // TempDRForMTP was set from a Rows.Find call just before the transfer.
-                            // If that lookup returned null, this line throws and the catch below
-                            // swallows it.
-                            TempDRForMTP["LinkError"] = true;
+                            // TempDRForMTP was set from a Rows.Find call just before the transfer,
+                            // which gives null for a row no longer in the table.
+                            if (TempDRForMTP != null)
+                                TempDRForMTP["LinkError"] = true;
 
                             if (this.PopUpErrorMsgBox(this.CheckedDeviceName))
                                 this.RefreshList();
@@ -2219,7 +2216,7 @@ namespace Evvinor.Plugin.DeviceVideo
             {
                 this.BATIsTransferFailOrCancel = false;
                 string destination = TempPath + Path.GetFileName(dr["FilePath"].ToString());
-                this.DeviceVideoPlugin.DeviceHelper.TransferToPC(GetConnectionInfo(dr["Position"].ToString()), new string[] { dr["FilePath"].ToString() ,}, ulong.Parse(dr["FileSize"].ToString()), TempPath, BATPlayerCallback, false, true);
+                this.DeviceVideoPlugin.DeviceHelper.TransferToPC(GetConnectionInfo(dr["Position"].ToString()), new string[] { dr["FilePath"].ToString() ,}, ulong.Parse(dr["FileSize"].ToString() == "" ? "0" : dr["FileSize"].ToString()), TempPath, BATPlayerCallback, false, true);
                 this.BATWaitHandle.WaitOne();
 
                 if(this.BATIsTransferFailOrCancel)

@@ -528,7 +528,8 @@ namespace Evvinor.Plugin.DeviceVideo
                                 currentHederIndex++;
                         }
                         gridview.Columns.Insert(currentHederIndex, addColumn);
-                        Properties.Settings.Default.ColumnHeaders.Insert(currentHederIndex, GetResourceName(addColumn.HeaderInfo));
+                        // The saved list has no checkbox column, and may be shorter than the grid.
+                        Properties.Settings.Default.ColumnHeaders.Insert(Math.Min(currentHederIndex - 1, Properties.Settings.Default.ColumnHeaders.Count), GetResourceName(addColumn.HeaderInfo));
                     }
                     catch
                     {
@@ -782,7 +783,8 @@ namespace Evvinor.Plugin.DeviceVideo
                 }
 
                 // Columns not in the defaults go to the hidden pool. The inner loop re-adds only
-                // those whose header does appear, so hidden columns stay out.
+                // those whose header does appear, and these then leave the pool, so hidden
+                // columns stay out.
                 foreach (SortableGridViewColumn column in columnList)
                 {
                     gridView.Columns.Remove(column);
@@ -795,6 +797,7 @@ namespace Evvinor.Plugin.DeviceVideo
                         }
                     }
                 }
+                columnList.RemoveAll(column => gridView.Columns.Contains(column));
 
                 int ignoreIndex = 0;
 

@@ -8,7 +8,7 @@ namespace DeviceVideo.Tests
 {
     public class InfoBoxMultiVMTests
     {
-        private static List<DataRowView> Rows()
+        private static List<DataRowView> Rows(params string[] moreNames)
         {
             DataTable table = new DataTable();
             table.Columns.Add("FileName");
@@ -17,6 +17,8 @@ namespace DeviceVideo.Tests
             table.Rows.Add("a.mp4", "2097152", "3600");
             table.Rows.Add("b.3gp", "1048576", "125");
             table.Rows.Add("c.mp4", "", "");
+            foreach (string name in moreNames)
+                table.Rows.Add(name, "", "");
             List<DataRowView> rows = new List<DataRowView>();
             foreach (DataRowView row in table.DefaultView)
                 rows.Add(row);
@@ -32,6 +34,14 @@ namespace DeviceVideo.Tests
             Assert.Equal("mp4, 3gp", info.FileType);
             Assert.Equal("3 MB", info.FileSize);
             Assert.Equal("1:2:5", info.PlayTime);
+        }
+
+        [Fact]
+        public void TypesAreWholeExtensionsAndANameWithoutOneAddsNone()
+        {
+            InfoBoxMultiVM info = new InfoBoxMultiVM(Rows("d.mp", "e"), false);
+
+            Assert.Equal("mp4, 3gp, mp", info.FileType);
         }
 
         [Fact]

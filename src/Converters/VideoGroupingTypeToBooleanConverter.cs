@@ -25,11 +25,13 @@ namespace Evvinor.Plugin.DeviceVideo.Converters
         }
 
         /// <summary>
-        /// Returns the parameter's kind whatever the bound value is, so unchecking a button also
-        /// writes its kind back; a bad parameter gives None.
+        /// Returns the parameter's kind for a checked button; an unchecked button writes nothing
+        /// back. A bad parameter gives None.
         /// </summary>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
+            if (!(value is bool) || !(bool)value)
+                return Binding.DoNothing;
             VideoGroupingKind returnValue = VideoGroupingKind.None;
             try
             {

@@ -37,9 +37,9 @@ namespace Evvinor.Plugin.DeviceVideo.Popup
             foreach (DataRowView data in rowsList)
             {
                 fileType = this.GetFileType(data);
-                // Substring match, so an extension contained in one already listed (for example
-                // "mp" after "mp4") is skipped.
-                if (sFileType.IndexOf(fileType) == -1)
+                // Whole entries are compared, so "mp" is listed beside "mp4"; a file with no
+                // extension adds none.
+                if (fileType != "" && (", " + sFileType).IndexOf(", " + fileType + ", ") == -1)
                 {
                     sFileType += fileType + ", ";
                 }
@@ -55,9 +55,8 @@ namespace Evvinor.Plugin.DeviceVideo.Popup
             else
                 this.PlayTime = GetDurationString(totalPlayTime);
             this.FileSize = FileSizeParser(totalFileSize.ToString());
-            // Drops the trailing ", "; an empty selection leaves a zero-length string and this
-            // throws.
-            this.FileType = sFileType.Substring(0, sFileType.Length - 2);
+            // Drops the trailing ", ".
+            this.FileType = sFileType.TrimEnd(',', ' ');
         }
         #endregion Constructor
 
@@ -111,9 +110,8 @@ namespace Evvinor.Plugin.DeviceVideo.Popup
         {
             String fileName = data.Row["FileName"].ToString();
             String type = Path.GetExtension(fileName);
-            // Strips the leading dot; a name without an extension yields an empty string here and
-            // Substring(1) throws.
-            return type.Substring(1);
+            // Strips the leading dot; a name without an extension gives an empty string.
+            return type.TrimStart('.');
         }
 
         #endregion Methods
