@@ -676,7 +676,7 @@ namespace Evvinor.Plugin.DeviceVideo
                 {
                     _VideoManagerViewLoadedCommand = new RelayCommand((execute) =>
                     {
-                        VideoanagerViewLoadedCommand_Execute();
+                        VideoManagerViewLoadedCommand_Execute();
                     }, (canexecute) =>
                     {
                         return true;
@@ -691,7 +691,7 @@ namespace Evvinor.Plugin.DeviceVideo
         /// Runs once per view instance. It restores the saved view type and grouping, which also
         /// reapplies the saved sort through the GroupingType setter.
         /// </summary>
-        public void VideoanagerViewLoadedCommand_Execute()
+        public void VideoManagerViewLoadedCommand_Execute()
         {
             if (!IsLoaded)
             {
@@ -1090,7 +1090,7 @@ namespace Evvinor.Plugin.DeviceVideo
                     _isPlaying = true;
                     _loadplugin = false;
 
-                    this.VedioPlayOnlyOne();
+                    this.VideoPlayOnlyOne();
                 }
                 else
                 {
@@ -1254,10 +1254,10 @@ namespace Evvinor.Plugin.DeviceVideo
         /// </summary>
         private bool checkQCPAudioCodec(DataRowView drv)
         {
-            VideoMetadata venderdata = this.GetVideoMetadata(drv.Row["FilePath"].ToString());
+            VideoMetadata videoMetadata = this.GetVideoMetadata(drv.Row["FilePath"].ToString());
             // GetVideoMetadata may return null, for example when no metadata is stored. That
             // counts as playable.
-            if (venderdata != null && venderdata.AudioCodec.Equals("QCELP Audio"))
+            if (videoMetadata != null && videoMetadata.AudioCodec.Equals("QCELP Audio"))
             {
                 NotSupportMessage();
                 drv.Row["LinkError"] = true;
@@ -1850,7 +1850,7 @@ namespace Evvinor.Plugin.DeviceVideo
 
         /// <summary>
         /// Transfer callback for the temp copy. When the upload ends without error, it closes the
-        /// progress UI and starts the player through VedioPlayOnlyOne. Its return value is
+        /// progress UI and starts the player through VideoPlayOnlyOne. Its return value is
         /// bAbortDownload, which the transfer uses to decide whether to stop. Exceptions are
         /// swallowed and false is returned.
         /// </summary>
@@ -1875,7 +1875,7 @@ namespace Evvinor.Plugin.DeviceVideo
 
                                 this.EndDownloadProvider(string.Empty);
 
-                                this.VedioPlayOnlyOne();
+                                this.VideoPlayOnlyOne();
                             }
                         }
                         else if (info.Status == CallStatus.UPLOAD_PROGRESSING)
@@ -1973,7 +1973,7 @@ namespace Evvinor.Plugin.DeviceVideo
         /// place through the shared playlist. In the other modes the copy already placed in
         /// TempPath is played as a single-item playlist.
         /// </summary>
-        public void VedioPlayOnlyOne()
+        public void VideoPlayOnlyOne()
         {
             DataRowView drv = null;
 
@@ -2346,16 +2346,16 @@ namespace Evvinor.Plugin.DeviceVideo
             else
                 return null;
 
-            List<string> musicfiles = new List<string>();
+            List<string> videoFiles = new List<string>();
             EMediaType type = EMediaType.UNKNOWN;
 
             foreach (string file in files)
             {
                 type = this.Plugin.PluginHost.FileFormatManager.RetrieveFileMediaType(file);
                 if ((type & EMediaType.VIDEO) == EMediaType.VIDEO)
-                    musicfiles.Add(file);
+                    videoFiles.Add(file);
             }
-            return musicfiles.ToArray();
+            return videoFiles.ToArray();
         }
 
         #endregion
@@ -2591,7 +2591,7 @@ namespace Evvinor.Plugin.DeviceVideo
                                 _isPlaying = true;
                                 _loadplugin = false;
 
-                                this.VedioPlayOnlyOne();
+                                this.VideoPlayOnlyOne();
                             }
                             else
                             {

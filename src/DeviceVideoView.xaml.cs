@@ -49,7 +49,7 @@ namespace Evvinor.Plugin.DeviceVideo
         }
         public ConnectionMode connType = ConnectionMode.MTP;
 
-        private int currentHederIndex = 0;
+        private int currentHeaderIndex = 0;
         private bool bMobileMode = false;
         public int nISMTPIndex = 0;
         #region GroupingType
@@ -101,7 +101,7 @@ namespace Evvinor.Plugin.DeviceVideo
             DeviceVideoView view = o as DeviceVideoView;
             if (view != null)
             {
-                view.UIUpdatetBack();
+                view.UIUpdateBack();
             }
         }
         public bool UIUpdate
@@ -109,7 +109,7 @@ namespace Evvinor.Plugin.DeviceVideo
             get { return (bool)GetValue(UIUpdateProperty); }
             set { SetValue(UIUpdateProperty, value); }
         }
-        public void UIUpdatetBack()
+        public void UIUpdateBack()
         {
             // The callback also fires when the value goes back to false, and nothing is done then.
             if (UIUpdate == true)
@@ -305,13 +305,13 @@ namespace Evvinor.Plugin.DeviceVideo
             Binding sortBinding = new Binding("SortType");
             sortBinding.Mode = BindingMode.TwoWay;
             SetBinding(SortTypeProperty, sortBinding);
-            Binding binding2 = new Binding("UIUpdate");
-            binding2.Mode = BindingMode.TwoWay;
-            this.SetBinding(UIUpdateProperty, binding2);
+            Binding uiUpdateBinding = new Binding("UIUpdate");
+            uiUpdateBinding.Mode = BindingMode.TwoWay;
+            this.SetBinding(UIUpdateProperty, uiUpdateBinding);
 
-            Binding binding3 = new Binding("UseViewEMemoryType");
-            binding3.Mode = BindingMode.TwoWay;
-            this.SetBinding(UseViewEMemoryTypeProperty, binding3);
+            Binding memoryTypeBinding = new Binding("UseViewEMemoryType");
+            memoryTypeBinding.Mode = BindingMode.TwoWay;
+            this.SetBinding(UseViewEMemoryTypeProperty, memoryTypeBinding);
            
         }
 
@@ -394,7 +394,7 @@ namespace Evvinor.Plugin.DeviceVideo
         private void ListViewHeader_ContextMenu_Opened(object sender, RoutedEventArgs e)
         {
             
-            this.currentHederIndex = 0;
+            this.currentHeaderIndex = 0;
 
             GridView gridview = ui_listview.View as GridView;
             ContextMenu menu = sender as ContextMenu;
@@ -415,7 +415,7 @@ namespace Evvinor.Plugin.DeviceVideo
 
             if (!string.IsNullOrEmpty(focus.HeaderInfo))
             {
-                // currentHederIndex becomes the position of the column the menu was opened on. If
+                // currentHeaderIndex becomes the position of the column the menu was opened on. If
                 // no column matches, it ends up equal to the column count.
                 foreach (SortableGridViewColumn column in gridview.Columns)
                 {
@@ -423,7 +423,7 @@ namespace Evvinor.Plugin.DeviceVideo
                     {
                         break;
                     }
-                    this.currentHederIndex++;
+                    this.currentHeaderIndex++;
                 }
             }
 
@@ -500,7 +500,7 @@ namespace Evvinor.Plugin.DeviceVideo
                 // Index 0 means the menu was not opened over a known column, or was opened over
                 // the checkbox column, so the new column is appended. The saved header list is
                 // updated in step with the grid so the order survives the next session.
-                if(this.currentHederIndex ==0)
+                if(this.currentHeaderIndex ==0)
                 {
                     gridview.Columns.Add(addColumn);
                     Properties.Settings.Default.ColumnHeaders.Add(GetResourceName(addColumn.HeaderInfo));
@@ -514,22 +514,22 @@ namespace Evvinor.Plugin.DeviceVideo
                             // In every connection mode, an index of 1 is moved to 2. A column
                             // added from the first data column's header therefore goes after that
                             // column, not between it and the checkbox.
-                            if (currentHederIndex == 1)
-                                currentHederIndex++;
+                            if (currentHeaderIndex == 1)
+                                currentHeaderIndex++;
                         }
                         else if (connType == ConnectionMode.MTP)
                         {
-                            if (currentHederIndex == 1)
-                                currentHederIndex++;
+                            if (currentHeaderIndex == 1)
+                                currentHeaderIndex++;
                         }
                         else
                         {
-                            if (currentHederIndex == 1)
-                                currentHederIndex++;
+                            if (currentHeaderIndex == 1)
+                                currentHeaderIndex++;
                         }
-                        gridview.Columns.Insert(currentHederIndex, addColumn);
+                        gridview.Columns.Insert(currentHeaderIndex, addColumn);
                         // The saved list has no checkbox column, and may be shorter than the grid.
-                        Properties.Settings.Default.ColumnHeaders.Insert(Math.Min(currentHederIndex - 1, Properties.Settings.Default.ColumnHeaders.Count), GetResourceName(addColumn.HeaderInfo));
+                        Properties.Settings.Default.ColumnHeaders.Insert(Math.Min(currentHeaderIndex - 1, Properties.Settings.Default.ColumnHeaders.Count), GetResourceName(addColumn.HeaderInfo));
                     }
                     catch
                     {
