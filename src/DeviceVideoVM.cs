@@ -1953,7 +1953,6 @@ namespace Evvinor.Plugin.DeviceVideo
             {
                 if (_dtForMTP == null)
                 {
-                    _dtForMTP = new DataTable();
                     // Clone copies only the schema, so the table is created once and then cleared
                     // and refilled for each play.
                     _dtForMTP = ItemsTable.Clone();
@@ -1962,7 +1961,7 @@ namespace Evvinor.Plugin.DeviceVideo
                 _dtForMTP.ImportRow(drv.Row);
                 this.Player.PlayListProvider = new DeviceVideoPlaylistProvider(_dtForMTP.DefaultView);
             }
-            catch (Exception e)
+            catch (Exception)
             {
 
             }
@@ -2063,7 +2062,7 @@ namespace Evvinor.Plugin.DeviceVideo
                         MTPShowAlbumArt(drv);
                     }
                 }
-                catch (Exception e)
+                catch (Exception)
                 {
                 }
                 finally
@@ -2152,7 +2151,7 @@ namespace Evvinor.Plugin.DeviceVideo
                 {
                     // itemcount is formatted with group separators. For example, 1234 becomes
                     // "1,234" in an en-US culture.
-                    string itemCount = String.Format("{0:N0}", long.Parse(itemcount.ToString()));
+                    string itemCount = String.Format("{0:N0}", itemcount);
                     if (playtime == 0)
                     {
                         this.StatusBarMessage = String.Format(Res.MSG_ContentsInfo_Multi, itemCount) + String.Format(", {0}", this.Plugin.PluginHost.MetadataManager.GetFileSizeString(filesize));

@@ -587,7 +587,7 @@ namespace Evvinor.Plugin.DeviceVideo
 
             ArrayList columnHeaders = GetHeaders();
             GridView gridView = ui_listview.View as GridView;                       
-            Dictionary<int, object> sortedDictionary = new Dictionary<int, object>();
+            Dictionary<int, SortableGridViewColumn> sortedDictionary = new Dictionary<int, SortableGridViewColumn>();
 
             int ignoreIndex = 0;
 
@@ -644,7 +644,7 @@ namespace Evvinor.Plugin.DeviceVideo
             for (int i = 0; i < CountColumn; i++)
             {
                 if (sortedDictionary.ContainsKey(i))
-                    gridView.Columns.Add(sortedDictionary[i] as SortableGridViewColumn);
+                    gridView.Columns.Add(sortedDictionary[i]);
 
             }
 
@@ -654,9 +654,9 @@ namespace Evvinor.Plugin.DeviceVideo
             {
                 foreach (var column in gridView.Columns)
                 {
-                    if ((column as SortableGridViewColumn).Header != null)
+                    if (column.Header != null)
                     {
-                        Properties.Settings.Default.ColumnHeaderSize.Add((column as SortableGridViewColumn).Width);
+                        Properties.Settings.Default.ColumnHeaderSize.Add(column.Width);
                     }
                 }
             }
@@ -727,7 +727,7 @@ namespace Evvinor.Plugin.DeviceVideo
                 if (connType == ConnectionMode.MTP)
                 {
 
-                    string[] Tmpheaders = {
+                    headers = new string[] {
                 "Res.MNU_FileName"
                 , "Res.MNU_PlayingTime"
                 ,"Res.MNU_Resolution"
@@ -735,12 +735,11 @@ namespace Evvinor.Plugin.DeviceVideo
                 , "Res.MNU_EditDate"
                 , "Res.MNU_PodcastFileSize"
             };
-                    headers = Tmpheaders;
                 }
                 else
                 {
 
-                    string[] Tmpheaders = {
+                    headers = new string[] {
                 "Res.MNU_Image"
                 , "Res.MNU_FileName"
                              , "Res.MNU_PlayingTime"
@@ -749,14 +748,13 @@ namespace Evvinor.Plugin.DeviceVideo
                 , "Res.MNU_EditDate"
                 , "Res.MNU_PodcastFileSize"
             };
-                    headers = Tmpheaders;
                 }
                 foreach (string header in headers)
                 {
                     Properties.Settings.Default.ColumnHeaders.Add(header);
                 }                
                 ArrayList columnHeaders = GetHeaders();
-                Dictionary<int, object> sortedDictionary = new Dictionary<int, object>();
+                Dictionary<int, SortableGridViewColumn> sortedDictionary = new Dictionary<int, SortableGridViewColumn>();
                 GridView gridView = ui_listview.View as GridView;
                 
                 foreach (SortableGridViewColumn column in gridView.Columns)
@@ -801,23 +799,22 @@ namespace Evvinor.Plugin.DeviceVideo
 
                 int ignoreIndex = 0;
 
-                foreach (object column in gridView.Columns)
+                foreach (SortableGridViewColumn column in gridView.Columns)
                 {
-                    if ((column as SortableGridViewColumn).Header == null)
+                    if (column.Header == null)
                     {
-                        int index = gridView.Columns.IndexOf(column as SortableGridViewColumn);
+                        int index = gridView.Columns.IndexOf(column);
                         sortedDictionary.Add(index, column);
                         ignoreIndex++;
                     }
                     else
                     {
-                        string header = (column as SortableGridViewColumn).HeaderInfo;
-                        int nGetIndex = columnHeaders.IndexOf(header);
+                        string header = column.HeaderInfo;
+                        int index = columnHeaders.IndexOf(header);
                         // Columns that have a header but are missing from the header list are
                         // skipped and not given a position.
-                        if (nGetIndex < 0)
+                        if (index < 0)
                             continue;
-                        int index = columnHeaders.IndexOf(header);
                         sortedDictionary.Add(index + ignoreIndex, column);
                     }
                 }
@@ -829,15 +826,15 @@ namespace Evvinor.Plugin.DeviceVideo
                 for (int i = 0; i < CountColumn; i++)
                 {
                     if (sortedDictionary.ContainsKey(i))
-                        gridView.Columns.Add(sortedDictionary[i] as SortableGridViewColumn);
+                        gridView.Columns.Add(sortedDictionary[i]);
                 }
                 if (Properties.Settings.Default.ColumnHeaderSize.Count == 0)
                 {
                     foreach (var column in gridView.Columns)
                     {
-                        if ((column as SortableGridViewColumn).Header != null)
+                        if (column.Header != null)
                         {
-                            Properties.Settings.Default.ColumnHeaderSize.Add((column as SortableGridViewColumn).Width);
+                            Properties.Settings.Default.ColumnHeaderSize.Add(column.Width);
                         }
                     }
                 }

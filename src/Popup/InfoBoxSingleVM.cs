@@ -272,8 +272,8 @@ namespace Evvinor.Plugin.DeviceVideo.Popup
             if (playLength > OneHour)
             {
                 int hour = (int)playLength / OneHour;
-                int minutes = (int)(playLength % 3600) / 60;
-                int seconds = (int)(playLength % 3600) % 60;
+                int minutes = (int)(playLength % OneHour) / 60;
+                int seconds = (int)(playLength % OneHour) % 60;
                 return (String.Format("{0:d2}:{1:d2}:{2:d2}", hour, minutes, seconds));
             }
             else
